@@ -54,6 +54,11 @@ namespace LanvaRex
         private int _close_fingerArray = 0;
 
         private FVRViveHand _hand_FVRVH;
+        /// <summary>
+        /// How far the thumb is closed in Oculus mode. It lasts from one frame to the next, so the
+        /// thumb closes step by step while a button is held and opens step by step after release.
+        /// </summary>
+        private float thumbfingerprec = 0;
         private int index = 0;
         private int fingerArray = 0;
         /// <summary>
@@ -308,10 +313,6 @@ namespace LanvaRex
             }
             else if (_hand_FVRVH != null && !_handGrap && _hand_FVRVH.CMode == ControlMode.Oculus)
             {
-                // This is a local, so it restarts at 0 every frame. The thumb does not ramp over
-                // time.
-                float thumbfingerprec = 0;
-
                 #region Index Finger Tracking
                 //Index Finger Tracking
                 if (_hand_FVRVH.Input.TriggerFloat > 0.01f)// 调整arg第二个值可以适配手指识别频繁震动问题
@@ -371,9 +372,8 @@ namespace LanvaRex
                 {
                     for (int i = 0; i < _fingerJ[4].Length; i++)
                     {
-                        // Each joint adds 0.01 twice, once for position and once for rotation.
-                        // Joint 0 gets t = 0.01 and 0.02, joint 1 gets 0.03 and 0.04, and so on.
-                        // The whole thumb therefore sits close to the open pose.
+                        // Each joint adds 0.01 twice, once for position and once for rotation,
+                        // until the thumb is closed.
                         if (thumbfingerprec <= 1f)
                         {
                             _fingerJ[4][i].localPosition = Vector3.Lerp(_fingers_Origin_V[4][i],
@@ -390,9 +390,8 @@ namespace LanvaRex
                 {
                     for (int i = 0; i < _fingerJ[4].Length; i++)
                     {
-                        // Starting from 0, the first joint gets t = -0.01 and -0.02, which Lerp
-                        // clamps to 0, so it is set to the open pose. After that the value is
-                        // below 0, so the remaining thumb joints are not written this frame.
+                        // Each joint takes 0.01 off twice, until the thumb is open; Lerp clamps
+                        // a value below 0 to the open pose.
                         if (thumbfingerprec >= 0f)
                         {
                             _fingerJ[4][i].localPosition = Vector3.Lerp(_fingers_Origin_V[4][i],
@@ -643,7 +642,7 @@ namespace LanvaRex
                 {
                     print("握拳" + _finger_Target_J[i].Length + "---" + _finger_Target_J[i][j].localPosition + "--" + _finger_Target_J[i][j].localRotation.eulerAngles);
                 }
-                print("手指Transform_Save" + _fingerJ[i].Length);
+                print("手指Transform_Save" + _finger_Target_J[i].Length);
             }
             for (int i = 0; i < _finger_Target_V.Count; i++)
             {
