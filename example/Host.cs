@@ -76,17 +76,29 @@ namespace LanvaRex.Example
             return DisplayFields().Select(field => (GameObject)field.GetValue(controller)).Where(model => model.activeSelf).Select(model => model.name).ToArray();
         }
 
-        public static Vector3 Position(int finger, int joint)
+        /// <summary>
+        /// The local position of a joint, which moves in a little when the hand closes.
+        /// </summary>
+        public static Vector3 Position(int finger, int joint, bool closed)
         {
-            return new Vector3(0.02f * finger, 0.03f * (joint + 1), 0f);
+            return new Vector3(0.02f * finger, 0.03f * (joint + 1), closed ? 0.01f : 0f);
         }
 
         /// <summary>
-        /// The closed rotation of a joint, a bend about x that differs for every finger and joint.
+        /// The open rotation of a joint: the finger's spread about z.
+        /// </summary>
+        public static Quaternion Open(int finger, int joint)
+        {
+            return Quaternion.Euler(0f, 0f, 5f * finger);
+        }
+
+        /// <summary>
+        /// The closed rotation of a joint: the spread, and a bend about x that differs for every
+        /// finger and joint.
         /// </summary>
         public static Quaternion Closed(int finger, int joint)
         {
-            return Quaternion.Euler(15f + 10f * finger + 10f * joint, 0f, 0f);
+            return Quaternion.Euler(15f + 10f * finger + 10f * joint, 0f, 5f * finger);
         }
 
         /// <summary>
@@ -98,8 +110,8 @@ namespace LanvaRex.Example
             {
                 for (int j = 0; j < 3; j++)
                 {
-                    Joints[f][j].localPosition = Position(f, j);
-                    Joints[f][j].localRotation = closed ? Closed(f, j) : Quaternion.identity;
+                    Joints[f][j].localPosition = Position(f, j, closed);
+                    Joints[f][j].localRotation = closed ? Closed(f, j) : Open(f, j);
                 }
             }
         }
@@ -139,6 +151,18 @@ namespace LanvaRex.Example
         }
 
         /// <summary>
+        /// The editor's part, then entering play: a new component for a left or right hand records
+        /// and saves both poses, and play starts on the hand.
+        /// </summary>
+        public SynoZo_FingerTracking RecordThenPlay(bool leftHand)
+        {
+            SynoZo_FingerTracking edited = AddTracking();
+            edited._LeftHand = leftHand;
+            Record(edited);
+            return Play(edited);
+        }
+
+        /// <summary>
         /// Enters play as Unity does: a fresh component on the same object that keeps only the
         /// serialized fields (public and [SerializeField] ones, but no List of arrays), then Awake
         /// and Start.
@@ -169,6 +193,14 @@ namespace LanvaRex.Example
             method.Invoke(tracking, BindingFlags.DoNotWrapExceptions, null, null, null);
         }
 
+        public static void Frames(SynoZo_FingerTracking tracking, int count)
+        {
+            for (int frame = 0; frame < count; frame++)
+            {
+                Send(tracking, "LateUpdate");
+            }
+        }
+
         public static int Main(string[] args)
         {
             bool left = args.Length > 0 && args[0] == "left";
@@ -185,10 +217,7 @@ namespace LanvaRex.Example
             }
 
             Host host = new Host();
-            SynoZo_FingerTracking edited = host.AddTracking();
-            edited._LeftHand = left;
-            host.Record(edited);
-            SynoZo_FingerTracking tracking = Play(edited);
+            SynoZo_FingerTracking tracking = host.RecordThenPlay(left);
 
             FVRViveHand controller = left ? host.Left : host.Right;
             if (mode == "index")
@@ -217,10 +246,7 @@ namespace LanvaRex.Example
                 tracking._finger_4 = values[3];
                 tracking._finger_5 = values[4];
             }
-            for (int frame = 0; frame < 30; frame++)
-            {
-                Send(tracking, "LateUpdate");
-            }
+            Frames(tracking, 30);
 
             for (int f = 0; f < 5; f++)
             {
