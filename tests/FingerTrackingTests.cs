@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using FistVR;
 using LanvaRex;
@@ -40,6 +41,17 @@ namespace LanvaRex.Tests
             }
         }
 
+        /// <summary>
+        /// Asserts that the slot of the three recorded lists holds the finger's joints and their
+        /// open or closed pose.
+        /// </summary>
+        protected void AssertRecorded(List<Transform[]> joints, List<Vector3[]> positions, List<Quaternion[]> rotations, int slot, int finger, bool closed)
+        {
+            Assert.Equal(host.Joints[finger], joints[slot]);
+            Assert.Equal(Enumerable.Range(0, 3).Select(j => Host.Position(finger, j, closed)), positions[slot]);
+            Assert.Equal(Enumerable.Range(0, 3).Select(j => closed ? Host.Closed(finger, j) : Host.Open(finger, j)), rotations[slot]);
+        }
+
         protected void AssertHand(float index, float middle, float ring, float pinky, float thumb)
         {
             AssertFinger(Index, index);
@@ -61,9 +73,7 @@ namespace LanvaRex.Tests
             Assert.Equal(5, tracking._fingerJ.Count);
             for (int f = 0; f < 5; f++)
             {
-                Assert.Equal(host.Joints[f], tracking._fingerJ[f]);
-                Assert.Equal(host.Joints[f].Select(joint => joint.localPosition), tracking._fingers_Origin_V[f]);
-                Assert.Equal(Enumerable.Range(0, 3).Select(j => Host.Open(f, j)), tracking._finger_Origin_Q[f]);
+                AssertRecorded(tracking._fingerJ, tracking._fingers_Origin_V, tracking._finger_Origin_Q, f, f, false);
             }
         }
 
@@ -78,9 +88,7 @@ namespace LanvaRex.Tests
             Assert.Equal(5, tracking._finger_Target_J.Count);
             for (int f = 0; f < 5; f++)
             {
-                Assert.Equal(host.Joints[f], tracking._finger_Target_J[f]);
-                Assert.Equal(host.Joints[f].Select(joint => joint.localPosition), tracking._finger_Target_V[f]);
-                Assert.Equal(Enumerable.Range(0, 3).Select(j => Host.Closed(f, j)), tracking._finger_Target_Q[f]);
+                AssertRecorded(tracking._finger_Target_J, tracking._finger_Target_V, tracking._finger_Target_Q, f, f, true);
             }
         }
     }
@@ -134,13 +142,8 @@ namespace LanvaRex.Tests
             Assert.Equal(5, tracking._fingerJ.Count);
             for (int s = 0; s < 5; s++)
             {
-                int f = fingerInSlot[s];
-                Assert.Equal(host.Joints[f], tracking._fingerJ[s]);
-                Assert.Equal(host.Joints[f], tracking._finger_Target_J[s]);
-                Assert.Equal(Enumerable.Range(0, 3).Select(j => Host.Position(f, j, false)), tracking._fingers_Origin_V[s]);
-                Assert.Equal(Enumerable.Range(0, 3).Select(j => Host.Position(f, j, true)), tracking._finger_Target_V[s]);
-                Assert.Equal(Enumerable.Range(0, 3).Select(j => Host.Open(f, j)), tracking._finger_Origin_Q[s]);
-                Assert.Equal(Enumerable.Range(0, 3).Select(j => Host.Closed(f, j)), tracking._finger_Target_Q[s]);
+                AssertRecorded(tracking._fingerJ, tracking._fingers_Origin_V, tracking._finger_Origin_Q, s, fingerInSlot[s], false);
+                AssertRecorded(tracking._finger_Target_J, tracking._finger_Target_V, tracking._finger_Target_Q, s, fingerInSlot[s], true);
             }
 
             Host.Menu(tracking, "TestSavePosAndRotate");
