@@ -362,6 +362,18 @@ namespace LanvaRex
                             _hand_FVRVH.Grip_Squeeze.axis);
                     }
                 }
+                else
+                {
+                    //Middle Ring Pinky open once the grip is released
+                    for (int i = 1; i < 4; i++)
+                    {
+                        for (int j = 0; j < _fingerJ[i].Length; j++)
+                        {
+                            _fingerJ[i][j].localPosition = _fingers_Origin_V[i][j];
+                            _fingerJ[i][j].localRotation = _finger_Origin_Q[i][j];
+                        }
+                    }
+                }
                 #endregion
 
 
@@ -390,17 +402,16 @@ namespace LanvaRex
                 {
                     for (int i = 0; i < _fingerJ[4].Length; i++)
                     {
-                        // Each joint takes 0.01 off twice, until the thumb is open; Lerp clamps
-                        // a value below 0 to the open pose.
+                        // Each joint takes 0.01 off twice, down to 0, so every joint ends open.
                         if (thumbfingerprec >= 0f)
                         {
                             _fingerJ[4][i].localPosition = Vector3.Lerp(_fingers_Origin_V[4][i],
                                 _finger_Target_V[4][i],
-                                thumbfingerprec = thumbfingerprec - 0.01f);
+                                thumbfingerprec = Mathf.Max(thumbfingerprec - 0.01f, 0f));
 
                             _fingerJ[4][i].localRotation = Quaternion.Lerp(_finger_Origin_Q[4][i],
                                 _finger_Target_Q[4][i],
-                                thumbfingerprec = thumbfingerprec - 0.01f);
+                                thumbfingerprec = Mathf.Max(thumbfingerprec - 0.01f, 0f));
                         }
                     }
                 }

@@ -167,6 +167,14 @@ namespace UnityEngine
         }
     }
 
+    public static class Mathf
+    {
+        public static float Max(float a, float b)
+        {
+            return Math.Max(a, b);
+        }
+    }
+
     public struct Vector2
     {
         public float x;

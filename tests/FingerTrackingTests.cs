@@ -268,11 +268,14 @@ namespace LanvaRex.Tests
         }
 
         [Fact]
-        public void OculusMode_GripMovesNothingUnlessPressed()
+        public void OculusMode_GripMovesTheOthersOnlyWhilePressed_AndTheyOpenOnRelease()
         {
             SynoZo_FingerTracking tracking = host.RecordThenPlay(false);
             host.Right.CMode = ControlMode.Oculus;
+            host.Right.Input.GripPressed = true;
             host.Right.Grip_Squeeze.axis = 0.7f;
+            Host.Frames(tracking, 1);
+            host.Right.Input.GripPressed = false;
             Host.Frames(tracking, 1);
 
             AssertFinger(Middle, 0f);
