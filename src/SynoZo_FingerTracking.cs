@@ -175,23 +175,23 @@ namespace LanvaRex
             {
                 // Throws if no FVRPlayerBody is in the scene, or if the named controller child has
                 // no FVRViveHand.
-                _hand_FVRVH = UnityEngine.Object.FindObjectOfType<FVRPlayerBody>().transform.Find("Controller (left)").GetComponent<FVRViveHand>();
+                _hand_FVRVH = FindObjectOfType<FVRPlayerBody>().transform.Find("Controller (left)").GetComponent<FVRViveHand>();
                 print(_hand_FVRVH.gameObject.name);
             }
             else
             {
-                _hand_FVRVH = UnityEngine.Object.FindObjectOfType<FVRPlayerBody>().transform.Find("Controller (right)").GetComponent<FVRViveHand>();
+                _hand_FVRVH = FindObjectOfType<FVRPlayerBody>().transform.Find("Controller (right)").GetComponent<FVRViveHand>();
                 print(_hand_FVRVH.gameObject.name);
             }
             // Hides every stock controller model so that only this hand mesh shows.
-            _hand_FVRVH.Display_Controller_Quest2.SetActive(value: false);
-            _hand_FVRVH.Display_Controller_RiftS.SetActive(value: false);
-            _hand_FVRVH.Display_Controller_HPR2.SetActive(value: false);
-            _hand_FVRVH.Display_Controller_Cosmos.SetActive(value: false);
-            _hand_FVRVH.Display_Controller_Vive.SetActive(value: false);
-            _hand_FVRVH.Display_Controller_Touch.SetActive(value: false);
-            _hand_FVRVH.Display_Controller_Index.SetActive(value: false);
-            _hand_FVRVH.Display_Controller_WMR.SetActive(value: false);
+            _hand_FVRVH.Display_Controller_Quest2.SetActive(false);
+            _hand_FVRVH.Display_Controller_RiftS.SetActive(false);
+            _hand_FVRVH.Display_Controller_HPR2.SetActive(false);
+            _hand_FVRVH.Display_Controller_Cosmos.SetActive(false);
+            _hand_FVRVH.Display_Controller_Vive.SetActive(false);
+            _hand_FVRVH.Display_Controller_Touch.SetActive(false);
+            _hand_FVRVH.Display_Controller_Index.SetActive(false);
+            _hand_FVRVH.Display_Controller_WMR.SetActive(false);
         }
 
         private void LateUpdate()
@@ -203,10 +203,10 @@ namespace LanvaRex
             // again every frame.
             if (_hand_FVRVH.Display_Controller_Vive.activeSelf || _hand_FVRVH.Display_Controller_Touch.activeSelf || _hand_FVRVH.Display_Controller_Index.activeSelf || _hand_FVRVH.Display_Controller_WMR.activeSelf)
             {
-                _hand_FVRVH.Display_Controller_Vive.SetActive(value: false);
-                _hand_FVRVH.Display_Controller_Touch.SetActive(value: false);
-                _hand_FVRVH.Display_Controller_Index.SetActive(value: false);
-                _hand_FVRVH.Display_Controller_WMR.SetActive(value: false);
+                _hand_FVRVH.Display_Controller_Vive.SetActive(false);
+                _hand_FVRVH.Display_Controller_Touch.SetActive(false);
+                _hand_FVRVH.Display_Controller_Index.SetActive(false);
+                _hand_FVRVH.Display_Controller_WMR.SetActive(false);
             }
 
         }
