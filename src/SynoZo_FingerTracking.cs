@@ -197,7 +197,7 @@ namespace LanvaRex
         private void LateUpdate()
         {
             // Runs in LateUpdate so these bone writes come after the frame's Update work.
-            FingerTracking_Index();
+            FingerTracking();
 
             // If any of these four controller models become active again, all four are hidden
             // again every frame.
@@ -212,7 +212,7 @@ namespace LanvaRex
         }
 
 
-        private void FingerTracking_Index()
+        private void FingerTracking()
         {
             // Index mode: each finger follows its own curl value from 0 to 1. Curl 0.5 puts a
             // joint halfway between the open and closed pose.
@@ -601,7 +601,7 @@ namespace LanvaRex
                 {
                     print("setFingerOpsValve__" + fingerObj.childCount);
 
-                    GetFingerPoint(k, fingerObj.localPosition, fingerObj.localRotation, fingerObj, fingerArray);
+                    SetFingerPoint(k, fingerObj.localPosition, fingerObj.localRotation, fingerObj, fingerArray);
                     fingerArray = fingerArray + 1;
                     // Only the first joint written in a walk bumps `index`. Every later step sees
                     // recursiveJudg already set to 1.
@@ -620,7 +620,7 @@ namespace LanvaRex
         /// Stores a joint's local pose and its Transform at the same position in all three
         /// open-hand arrays. Throws if fingerArray is past the length counted for that finger.
         /// </summary>
-        void GetFingerPoint(int c, Vector3 _position, Quaternion _quaternion, Transform fingerObj_Jpoint, int fingerArray)
+        void SetFingerPoint(int c, Vector3 _position, Quaternion _quaternion, Transform fingerObj_Jpoint, int fingerArray)
         {
             _fingers_Origin_V[c].SetValue(_position, fingerArray);
             _finger_Origin_Q[c].SetValue(_quaternion, fingerArray);
@@ -695,7 +695,7 @@ namespace LanvaRex
             {
                 for (int i = 0; i < fingerObj.childCount; i++)
                 {
-                    GetCloseFingerPoint(k, fingerObj.localPosition, fingerObj.localRotation, fingerObj, ref _close_fingerArray);
+                    SetCloseFingerPoint(k, fingerObj.localPosition, fingerObj.localRotation, fingerObj, ref _close_fingerArray);
                     _close_fingerArray = _close_fingerArray + 1;
                     if (recursiveJudg_CloseHand < 1)
                     {
@@ -706,7 +706,7 @@ namespace LanvaRex
                 }
             }
         }
-        void GetCloseFingerPoint(int d, Vector3 _position, Quaternion _quaternion, Transform fingerObj_Jpoint, ref int _close_fingerArray)
+        void SetCloseFingerPoint(int d, Vector3 _position, Quaternion _quaternion, Transform fingerObj_Jpoint, ref int _close_fingerArray)
         {
             _finger_Target_V[d].SetValue(_position, _close_fingerArray);
             _finger_Target_Q[d].SetValue(_quaternion, _close_fingerArray);
