@@ -574,14 +574,14 @@ namespace LanvaRex
         /// Depth-first count of the finger's transforms. When this reaches the tip it stops and
         /// does not descend. If a tip is not below the root, the whole subtree is counted.
         /// </summary>
-        int GetFingerPosfirstTransform(Transform fingerObj, ref int count, GameObject k)
+        int GetFingerPosfirstTransform(Transform fingerObj, ref int count, GameObject tip)
         {
-            if (fingerObj.gameObject != k)
+            if (fingerObj.gameObject != tip)
             {
                 count = count + 1;
                 for (int i = 0; i < fingerObj.childCount; i++)
                 {
-                    GetFingerPosfirstTransform(fingerObj.GetChild(i), ref count, k);
+                    GetFingerPosfirstTransform(fingerObj.GetChild(i), ref count, tip);
                 }
             }
             return count;
@@ -592,16 +592,16 @@ namespace LanvaRex
         /// single-child chain, every non-tip joint is written exactly once, which matches the count
         /// from the first pass. A leaf that is not the tip has no children, so it is never written.
         /// </summary>
-        void SetFingerPosFirstTransform(Transform fingerObj, ref int a, int k, ref int fingerArray)
+        void SetFingerPosFirstTransform(Transform fingerObj, ref int index, int finger, ref int fingerArray)
         {
-            if (fingerObj.gameObject != _fingerTips[k].gameObject)
+            if (fingerObj.gameObject != _fingerTips[finger].gameObject)
             {
 
                 for (int i = 0; i < fingerObj.childCount; i++)
                 {
                     print("setFingerOpsValve__" + fingerObj.childCount);
 
-                    SetFingerPoint(k, fingerObj.localPosition, fingerObj.localRotation, fingerObj, fingerArray);
+                    SetFingerPoint(finger, fingerObj.localPosition, fingerObj.localRotation, fingerObj, fingerArray);
                     fingerArray = fingerArray + 1;
                     // Only the first joint written in a walk bumps `index`. Every later step sees
                     // recursiveJudg already set to 1.
@@ -610,7 +610,7 @@ namespace LanvaRex
                         index = index + 1;
                     }
                     recursiveJudg = 1;
-                    SetFingerPosFirstTransform(fingerObj.GetChild(i), ref index, k, ref fingerArray);
+                    SetFingerPosFirstTransform(fingerObj.GetChild(i), ref index, finger, ref fingerArray);
 
                 }
 
@@ -620,11 +620,11 @@ namespace LanvaRex
         /// Stores a joint's local pose and its Transform at the same position in all three
         /// open-hand arrays. Throws if fingerArray is past the length counted for that finger.
         /// </summary>
-        void SetFingerPoint(int c, Vector3 _position, Quaternion _quaternion, Transform fingerObj_Jpoint, int fingerArray)
+        void SetFingerPoint(int finger, Vector3 _position, Quaternion _quaternion, Transform fingerObj_Jpoint, int fingerArray)
         {
-            _fingers_Origin_V[c].SetValue(_position, fingerArray);
-            _finger_Origin_Q[c].SetValue(_quaternion, fingerArray);
-            _fingerJ[c].SetValue(fingerObj_Jpoint, fingerArray);
+            _fingers_Origin_V[finger].SetValue(_position, fingerArray);
+            _finger_Origin_Q[finger].SetValue(_quaternion, fingerArray);
+            _fingerJ[finger].SetValue(fingerObj_Jpoint, fingerArray);
         }
 
         /// <summary>
@@ -672,45 +672,41 @@ namespace LanvaRex
             }
 
         }
-        int GetCloseFingerPosfirstTransform(Transform fingerObj, ref int count_C, GameObject k)
+        int GetCloseFingerPosfirstTransform(Transform fingerObj, ref int count_C, GameObject tip)
         {
-            if (fingerObj.gameObject != k)
+            if (fingerObj.gameObject != tip)
             {
                 count_C = count_C + 1;
                 for (int i = 0; i < fingerObj.childCount; i++)
                 {
-                    GetCloseFingerPosfirstTransform(fingerObj.GetChild(i), ref count_C, k);
+                    GetCloseFingerPosfirstTransform(fingerObj.GetChild(i), ref count_C, tip);
                 }
             }
             return count_C;
 
         }
-        /// <summary>
-        /// The index in the parameter is unused. The method reads and writes the _close_fingerArray
-        /// field directly.
-        /// </summary>
-        void SetCloseFingerPosFirstTransform(Transform fingerObj, ref int index_C, int k, ref int _close_fingerArray1)
+        void SetCloseFingerPosFirstTransform(Transform fingerObj, ref int index_C, int finger, ref int _close_fingerArray)
         {
-            if (fingerObj.gameObject != _fingerTips[k].gameObject)
+            if (fingerObj.gameObject != _fingerTips[finger].gameObject)
             {
                 for (int i = 0; i < fingerObj.childCount; i++)
                 {
-                    SetCloseFingerPoint(k, fingerObj.localPosition, fingerObj.localRotation, fingerObj, ref _close_fingerArray);
+                    SetCloseFingerPoint(finger, fingerObj.localPosition, fingerObj.localRotation, fingerObj, ref _close_fingerArray);
                     _close_fingerArray = _close_fingerArray + 1;
                     if (recursiveJudg_CloseHand < 1)
                     {
                         index_C = index_C + 1;
                     }
                     recursiveJudg_CloseHand = 1;
-                    SetCloseFingerPosFirstTransform(fingerObj.GetChild(i), ref index_C, k, ref _close_fingerArray);
+                    SetCloseFingerPosFirstTransform(fingerObj.GetChild(i), ref index_C, finger, ref _close_fingerArray);
                 }
             }
         }
-        void SetCloseFingerPoint(int d, Vector3 _position, Quaternion _quaternion, Transform fingerObj_Jpoint, ref int _close_fingerArray)
+        void SetCloseFingerPoint(int finger, Vector3 _position, Quaternion _quaternion, Transform fingerObj_Jpoint, ref int _close_fingerArray)
         {
-            _finger_Target_V[d].SetValue(_position, _close_fingerArray);
-            _finger_Target_Q[d].SetValue(_quaternion, _close_fingerArray);
-            _finger_Target_J[d].SetValue(fingerObj_Jpoint, _close_fingerArray);
+            _finger_Target_V[finger].SetValue(_position, _close_fingerArray);
+            _finger_Target_Q[finger].SetValue(_quaternion, _close_fingerArray);
+            _finger_Target_J[finger].SetValue(fingerObj_Jpoint, _close_fingerArray);
         }
 
         /// <summary>
