@@ -58,7 +58,7 @@ namespace LanvaRex
         /// How far the thumb is closed in Oculus mode. It lasts from one frame to the next, so the
         /// thumb closes step by step while a button is held and opens step by step after release.
         /// </summary>
-        private float thumbfingerprec = 0;
+        private float thumbFingerCurl = 0;
         private int index = 0;
         private int fingerArray = 0;
         /// <summary>
@@ -379,22 +379,22 @@ namespace LanvaRex
 
                 #region ThumbFinger Finger Tracking
                 //Thumb Finger Tracking
-                bool oPress = _hand_FVRVH.Input.Secondary2AxisInputAxes.x >= 0.01f || _hand_FVRVH.Input.Secondary2AxisInputAxes.y >= 0.01f;
-                if (_hand_FVRVH.Input.AXButtonPressed || _hand_FVRVH.Input.BYButtonPressed || oPress)
+                bool stickPushed = _hand_FVRVH.Input.Secondary2AxisInputAxes.x >= 0.01f || _hand_FVRVH.Input.Secondary2AxisInputAxes.y >= 0.01f;
+                if (_hand_FVRVH.Input.AXButtonPressed || _hand_FVRVH.Input.BYButtonPressed || stickPushed)
                 {
                     for (int i = 0; i < _fingerJ[4].Length; i++)
                     {
                         // Each joint adds 0.01 twice, once for position and once for rotation,
                         // until the thumb is closed.
-                        if (thumbfingerprec <= 1f)
+                        if (thumbFingerCurl <= 1f)
                         {
                             _fingerJ[4][i].localPosition = Vector3.Lerp(_fingers_Origin_V[4][i],
                                 _finger_Target_V[4][i],
-                                thumbfingerprec = thumbfingerprec + 0.01f);
+                                thumbFingerCurl = thumbFingerCurl + 0.01f);
 
                             _fingerJ[4][i].localRotation = Quaternion.Lerp(_finger_Origin_Q[4][i],
                                 _finger_Target_Q[4][i],
-                                thumbfingerprec = thumbfingerprec + 0.01f);
+                                thumbFingerCurl = thumbFingerCurl + 0.01f);
                         }
                     }
                 }
@@ -403,15 +403,15 @@ namespace LanvaRex
                     for (int i = 0; i < _fingerJ[4].Length; i++)
                     {
                         // Each joint takes 0.01 off twice, down to 0, so every joint ends open.
-                        if (thumbfingerprec >= 0f)
+                        if (thumbFingerCurl >= 0f)
                         {
                             _fingerJ[4][i].localPosition = Vector3.Lerp(_fingers_Origin_V[4][i],
                                 _finger_Target_V[4][i],
-                                thumbfingerprec = Mathf.Max(thumbfingerprec - 0.01f, 0f));
+                                thumbFingerCurl = Mathf.Max(thumbFingerCurl - 0.01f, 0f));
 
                             _fingerJ[4][i].localRotation = Quaternion.Lerp(_finger_Origin_Q[4][i],
                                 _finger_Target_Q[4][i],
-                                thumbfingerprec = Mathf.Max(thumbfingerprec - 0.01f, 0f));
+                                thumbFingerCurl = Mathf.Max(thumbFingerCurl - 0.01f, 0f));
                         }
                     }
                 }
